@@ -10,7 +10,6 @@ using Jalnetor.Framework.Common;
 using Jalnetor.Framework.Common.DocumentProduction;
 using Jalnetor.Framework.Configuration;
 using Jalnetor.Framework.DocumentProduction;
-using Jalnetor.Framework.DPAsyncProcessHandler;
 using Jalnetor.Framework.Logging;
 using Jalnetor.Framework.Messages;
 using Jalnetor.Framework.Metadata;
@@ -19,6 +18,7 @@ using Jalnetor.Framework.Validation;
 using Jalnetor.Metadata.BusinessComponent;
 using Jalnetor.Metadata.Data;
 using Jalnetor.Metadata.Data.Enums;
+using Microsoft.EntityFrameworkCore;
 using Document = Jalnetor.Metadata.BusinessComponent.Document;
 
 namespace Jalnetor.Framework.DPService
@@ -679,7 +679,7 @@ namespace Jalnetor.Framework.DPService
             try
             {
                 XmlDocument xmlExtEngineInfoDoc = null;
-                if (xmlExtEngineInfo != null)
+                if (!string.IsNullOrEmpty(xmlExtEngineInfo))
                 {
                     xmlExtEngineInfoDoc = new XmlDocument();
                     xmlExtEngineInfoDoc.LoadXml(xmlExtEngineInfo);

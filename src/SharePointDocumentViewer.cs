@@ -47,7 +47,7 @@ namespace Jalnetor.Framework.DPService
         {
             // The setting is read on every call, so a change to the configuration is picked up
             // without a restart.
-            string documentLibrary = Configuration.ConfigurationManager.AppSettings["SharePointURI"];
+            string documentLibrary = Configuration.ConfigurationFactory.ConfigurationManager.AppSettings["SharePointURI"];
 
             if (string.IsNullOrEmpty(documentLibrary))
             {

@@ -1,0 +1,33 @@
+using System.Collections.Specialized;
+using System.Xml;
+
+namespace Jalnetor.Framework.Configuration
+{
+    /// <summary>
+    /// The calling program's .config file: its appSettings and its elements by path.
+    /// </summary>
+    public class JalnetorConfiguration
+    {
+        /// <summary>
+        /// Gets the appSettings of the .config file.
+        /// </summary>
+        public NameValueCollection AppSettings => System.Configuration.ConfigurationManager.AppSettings;
+
+        /// <summary>
+        /// Returns the element at the given path below the configuration root (for example
+        /// jalnetor/custom/sharepointConfiguration) as an XmlNode, or null when it is absent.
+        /// </summary>
+        public T GetSection<T>(string path) where T : class
+        {
+            var file = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
+            if (!System.IO.File.Exists(file))
+            {
+                return null;
+            }
+
+            var document = new XmlDocument();
+            document.Load(file);
+            return document.SelectSingleNode("/configuration/" + path) as T;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System.ComponentModel.DataAnnotations.Schema;
+using Jalnetor.Framework.Metadata;
+
+namespace Jalnetor.Metadata.BusinessComponent
+{
+    /// <summary>
+    /// A document configured for an accounting company (levels 4-5).
+    /// </summary>
+    public class AccCompanyDocument : IMetadataDocument
+    {
+        /// <summary>Gets or sets the id.</summary>
+        public long AccCompanyDocumentID { get; set; }
+
+        /// <summary>Gets or sets the document level (StaticValues.DocumentLevel).</summary>
+        public short? DocumentLevel { get; set; }
+
+        /// <summary>Gets or sets the id of the template.</summary>
+        public long? DocumentTemplateID { get; set; }
+
+        /// <summary>Gets or sets the template.</summary>
+        [ForeignKey(nameof(DocumentTemplateID))]
+        public virtual DocumentTemplate InternalDocumentTemplate { get; set; }
+
+        /// <summary>Gets or sets the id of the condition handler.</summary>
+        public long? DocumentConditionProcessHandlerID { get; set; }
+
+        /// <summary>Gets or sets the condition handler.</summary>
+        [ForeignKey(nameof(DocumentConditionProcessHandlerID))]
+        public virtual ProcessHandler InternalDocumentConditionProcessHandler { get; set; }
+
+        /// <summary>Gets the id.</summary>
+        [NotMapped]
+        public long MetadataDocumentID => AccCompanyDocumentID;
+
+        /// <summary>Gets the code of the template.</summary>
+        [NotMapped]
+        public string DocumentTemplateCode => InternalDocumentTemplate?.Code;
+    }
+}

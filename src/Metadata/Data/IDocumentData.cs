@@ -1,0 +1,9 @@
+namespace Jalnetor.Metadata.Data
+{
+    /// <summary>
+    /// A document record.
+    /// </summary>
+    public interface IDocumentData
+    {
+    }
+}
