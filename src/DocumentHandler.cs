@@ -163,8 +163,13 @@ namespace Jalnetor.Framework.DPService
                 System.Xml.XmlDocument overrideParameters_doc = new System.Xml.XmlDocument();
 
 
-                // overrideParameters must be well-formed XML; null, empty or malformed text throws
-                // here before the fallback check is reached.
+                // A template without additional info has no definition either.
+                if (string.IsNullOrEmpty(overrideParameters))
+                {
+                    return documentName;
+                }
+
+                // Malformed overrideParameters throws here.
                 overrideParameters_doc.LoadXml(overrideParameters);
 
                 var namespaceManager = DocumentProductionHelper.CreateNamespaceManager(document);

@@ -138,13 +138,13 @@ namespace Jalnetor.Framework.DPService
         #region GetFolderName
         /// <summary>
         /// If the string has no backslash, lastSlash is -1 and the name starts at index 0. If the
-        /// string has no forward slash, or the first forward slash comes before the last backslash,
-        /// the length is negative and Substring throws.
+        /// string has no forward slash after the last backslash, the length is negative and
+        /// Substring throws.
         /// </summary>
         private string GetFolderName(string src)
         {
             int lastSlash = src.LastIndexOf("\\");
-            int firstFwdSlash = src.IndexOf("/");
+            int firstFwdSlash = src.IndexOf("/", lastSlash + 1);
             return src.Substring(lastSlash + 1, firstFwdSlash - lastSlash - 1);
         }
         #endregion
