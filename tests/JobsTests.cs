@@ -96,7 +96,7 @@ namespace Jalnetor.Framework.DPService.Tests
         {
             var viewer = new SharePointDocumentViewer();
 
-            Assert.Equal("http://127.0.0.1:18091/sites/dms/LTR/POL_2_A_B/doc", viewer.GetDocumentURL(1, "LTR", @"POL/2/A\B", "Letter", "doc"));
+            Assert.Equal("http://127.0.0.1:18091/dms/LTR/POL_2_A_B/doc", viewer.GetDocumentURL(1, "LTR", @"POL/2/A\B", "Letter", "doc"));
             Assert.Equal("ViewDocument parameters not supplied.", Assert.Throws<Exception>(() => viewer.GetDocumentURL(1, "LTR", null, "Letter", "doc")).Message);
         }
 
