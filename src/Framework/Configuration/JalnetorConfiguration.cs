@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Specialized;
 using System.Xml;
 
@@ -8,6 +9,8 @@ namespace Jalnetor.Framework.Configuration
     /// </summary>
     public class JalnetorConfiguration
     {
+        private readonly Lazy<XmlDocument> _Document = new Lazy<XmlDocument>(Load);
+
         /// <summary>
         /// Gets the appSettings of the .config file.
         /// </summary>
@@ -19,6 +22,14 @@ namespace Jalnetor.Framework.Configuration
         /// </summary>
         public T GetSection<T>(string path) where T : class
         {
+            return _Document.Value?.SelectSingleNode("/configuration/" + path) as T;
+        }
+
+        /// <summary>
+        /// Reads the .config file once, as ConfigurationManager reads its sections once.
+        /// </summary>
+        private static XmlDocument Load()
+        {
             var file = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
             if (!System.IO.File.Exists(file))
             {
@@ -27,7 +38,7 @@ namespace Jalnetor.Framework.Configuration
 
             var document = new XmlDocument();
             document.Load(file);
-            return document.SelectSingleNode("/configuration/" + path) as T;
+            return document;
         }
     }
 }
