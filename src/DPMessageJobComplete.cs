@@ -82,8 +82,8 @@ namespace Jalnetor.Framework.DPService
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(EndpointAddress);
-                // The quoted value is the SOAP 1.1 action header; the body below uses the SOAP 1.2
-                // envelope namespace, so the receiving service must accept this pairing.
+                // The quoted value is the SOAP 1.1 action header, matching the SOAP 1.1 envelope
+                // below.
                 request.Headers.Add(@"SOAPAction", "\"http://tempuri.org/JobComplete\"");
                 request.ContentType = "text/xml;charset=\"utf-8\"";
                 request.Accept = "text/xml";
@@ -92,7 +92,7 @@ namespace Jalnetor.Framework.DPService
                 StringBuilder sb = new StringBuilder();
                 // The whitespace between elements is literal text in the body; the receiver has to
                 // tolerate it.
-                sb.Append("<soap12:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:soap12=\"http://www.w3.org/2003/05/soap-envelope\">\r\n\t\t\t\t\t\t\t\t\t\t<soap12:Body>\r\n\t\t\t\t\t\t\t\t\t\t<JobComplete xmlns=\"http://tempuri.org/\">\r\n\t\t\t\t\t\t\t\t\t\t<documentRequestID>");
+                sb.Append("<soap:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\">\r\n\t\t\t\t\t\t\t\t\t\t<soap:Body>\r\n\t\t\t\t\t\t\t\t\t\t<JobComplete xmlns=\"http://tempuri.org/\">\r\n\t\t\t\t\t\t\t\t\t\t<documentRequestID>");
                 sb.Append(RequestID);
                 sb.Append("</documentRequestID><success>");
                 // bool.ToString gives "True" or "False", but xsd:boolean only accepts lowercase
@@ -102,7 +102,7 @@ namespace Jalnetor.Framework.DPService
                 // Escapes <, >, &, quotes and apostrophes so the message cannot break the XML. A
                 // null Message appends nothing, leaving an empty message element.
                 sb.Append(SecurityElement.Escape(Message));
-                sb.Append("</message></JobComplete></soap12:Body></soap12:Envelope>");
+                sb.Append("</message></JobComplete></soap:Body></soap:Envelope>");
 
                 using (Stream stream = request.GetRequestStream())
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security;
 using System.Security.Claims;
 using System.ServiceModel;
 using System.Xml;
@@ -78,7 +79,7 @@ namespace Jalnetor.Framework.DPService
                         document = docControlLog.Document;
                         metadataDocument = document.MetadataDocument;
                     }
-                    else if (_Logger.IsErrorEnabled)
+                    else
                     {
                         _Logger.Error($"ProcessDocument() -> Document record not found for control log id {documentControlLogId}");
                         throw new ArgumentException($"Document record not found for control log id {documentControlLogId}");
@@ -116,7 +117,7 @@ namespace Jalnetor.Framework.DPService
 
                     if (dataElement != null)
                         xmlValue = dataElement.OuterXml;
-                    else if (_Logger.IsErrorEnabled)
+                    else
                     {
                         var message = $"IDataCollection for Name :- {documentInfo.DataCollectionService} returned null dataElement";
                         _Logger.Error(message);
@@ -163,11 +164,11 @@ namespace Jalnetor.Framework.DPService
                     // value is not kept after this point.
                     reference = reference.Replace('/', '_');
                     reference = reference.Replace('\\', '_');
-                    // The parameters XML is built by concatenation without escaping. The
-                    // reference, type code and template name must not contain markup characters,
-                    // or the generator receives invalid XML.
+                    // The parameters XML is built by concatenation. The reference is escaped; the
+                    // type code and template name must not contain markup characters, or the
+                    // generator receives invalid XML.
                     var parameters = "<Parameters><DocumentControlLogID>" + documentControlLogId + "</DocumentControlLogID><HeaderReference>"
-                                        + reference + "</HeaderReference><DocumentTypeCode>" + documentInfo.DocumentTypeCode
+                                        + SecurityElement.Escape(reference) + "</HeaderReference><DocumentTypeCode>" + documentInfo.DocumentTypeCode
                                         + "</DocumentTypeCode><ExternalTemplateName>" + documentInfo.ExternalTemplateName + "</ExternalTemplateName></Parameters>";
 
                     if (_Logger.IsDebugEnabled)
@@ -210,14 +211,20 @@ namespace Jalnetor.Framework.DPService
 
                         // Size and upload use the e-mail stream when wrapping happened, so the
                         // recorded size is that of the stored file.
-                        fileSize = report.Length;
-                        var uploader = ObjectFactory.Resolve<IDocumentManagementHandler>();
-                        var reportBytes = new MemoryStream();
-                        report.CopyTo(reportBytes);
-                        var metadata = ObjectFactory.Resolve<IDMSMetadataService>().GetMetadata(docControlLog.Document, docControlLog, metadataDocument, reference, detailReference);
-                        uploadResult = uploader.UploadDocument(reportBytes.ToArray(), docGenerator.FilePath, reportLevel.ToString(), metadata);
-                        reportBytes.Close();
-                        report.Close();
+                        try
+                        {
+                            fileSize = report.Length;
+                            var uploader = ObjectFactory.Resolve<IDocumentManagementHandler>();
+                            var reportBytes = new MemoryStream();
+                            report.CopyTo(reportBytes);
+                            var metadata = ObjectFactory.Resolve<IDMSMetadataService>().GetMetadata(docControlLog.Document, docControlLog, metadataDocument, reference, detailReference);
+                            uploadResult = uploader.UploadDocument(reportBytes.ToArray(), docGenerator.FilePath, reportLevel.ToString(), metadata);
+                            reportBytes.Close();
+                        }
+                        finally
+                        {
+                            report.Close();
+                        }
                     }
 
                     if (_Logger.IsDebugEnabled)
@@ -411,9 +418,9 @@ namespace Jalnetor.Framework.DPService
 
                     var fileProcessor = ObjectFactory.Resolve<IDocumentManagementHandler>();
 
-                    Stream report = fileProcessor.GetDocument(path);
-
-                    bool mailSent = new MailSender().SendEmail(report);
+                    bool mailSent;
+                    using (Stream report = fileProcessor.GetDocument(path))
+                        mailSent = new MailSender().SendEmail(report);
 
                     if (mailSent)
                     {
@@ -699,7 +706,9 @@ namespace Jalnetor.Framework.DPService
 
                     if (xmlExtEngineInfoDoc != null || engineAdditionalInfo != null)
                     {
-                        xmlExtEngineAddInfo = MergeXml(xmlExtEngineAdditionalInfoDoc, xmlExtEngineInfoDoc.DocumentElement, engineAdditionalInfo);
+                        // A template without additional info takes the engine info as it is.
+                        xmlExtEngineAddInfo = xmlExtEngineAdditionalInfoDoc == null ? xmlExtEngineInfoDoc.DocumentElement.OuterXml
+                            : MergeXml(xmlExtEngineAdditionalInfoDoc, xmlExtEngineInfoDoc.DocumentElement, engineAdditionalInfo);
                     }
                 }
 
@@ -765,11 +774,11 @@ namespace Jalnetor.Framework.DPService
                     {
                         if (node.Attributes.Count > 0)
                         {
-                            // The XPath matches only on the node's first attribute, and the value
-                            // is inserted without quotes. So an element counts as present when any
-                            // descendant of the same name carries that first attribute with that
-                            // value. Other attributes are ignored in the match.
-                            var nodes = xmlEngineinfoDoc.SelectNodes(".//" + node.Name + "[@" + node.Attributes[0].Name + "=" + node.Attributes[0].Value + "]");
+                            // The XPath matches only on the node's first attribute, with the value
+                            // quoted as text. So an element counts as present when any descendant
+                            // of the same name carries that first attribute with that value. Other
+                            // attributes are ignored in the match.
+                            var nodes = xmlEngineinfoDoc.SelectNodes(".//" + node.Name + "[@" + node.Attributes[0].Name + "='" + node.Attributes[0].Value + "']");
 
                             if (nodes.Count == 0)
                             {

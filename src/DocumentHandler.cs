@@ -162,9 +162,13 @@ namespace Jalnetor.Framework.DPService
 
                 System.Xml.XmlDocument overrideParameters_doc = new System.Xml.XmlDocument();
 
+                // Without override settings the document name is kept; other text must be
+                // well-formed XML, or it throws here.
+                if (string.IsNullOrEmpty(overrideParameters))
+                {
+                    return documentName;
+                }
 
-                // overrideParameters must be well-formed XML; null, empty or malformed text throws
-                // here before the fallback check is reached.
                 overrideParameters_doc.LoadXml(overrideParameters);
 
                 var namespaceManager = DocumentProductionHelper.CreateNamespaceManager(document);

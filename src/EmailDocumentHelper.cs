@@ -76,7 +76,8 @@ namespace Jalnetor.Framework.DPService
 
             var body = string.Join("\r\n", contentLines);
 
-            var message = new MailMessage();
+            // Disposing the message also closes the attachment streams.
+            using var message = new MailMessage();
 
             message.From = new MailAddress(from.Trim().Substring("from:".Length + 1).Trim());
 

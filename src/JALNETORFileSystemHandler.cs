@@ -114,8 +114,8 @@ namespace Jalnetor.Framework.DPService
                 // as an absolute Uri.
                 string fileName = Path.GetFileName(uploadUri.LocalPath);
                 
-                // Create the destination file from the temp path
-                string tempPath = Path.GetTempPath() + fileName;
+                // Create the destination file from the temp path, unique to this upload
+                string tempPath = Path.GetTempPath() + Guid.NewGuid().ToString("N") + fileName;
                 
                 // Write the file
                 File.WriteAllBytes(tempPath, document);
@@ -123,9 +123,8 @@ namespace Jalnetor.Framework.DPService
                 // If the source file exists move it to the right location
                 if (File.Exists(tempPath))
                 {
-                    // File.Move throws if a file already exists at the destination. In that case
-                    // the temp copy is left behind.
-                    File.Move(tempPath, destinationUrl);
+                    // A file already at the destination is replaced.
+                    File.Move(tempPath, destinationUrl, true);
                 }
             }
 

@@ -185,10 +185,10 @@ namespace Jalnetor.Framework.DPService
                     string webServerRelativeUrl = currentSite + targetWeb.ServerRelativeUrl;
                     site = webServerRelativeUrl;
 
-                    // After stripping the web path the leading slash is cut off, e.g.
+                    // After stripping the leading web path the leading slash is cut off, e.g.
                     // "/sites/a/Docs/2021/x.pdf" with web "/sites/a" gives "Docs/2021/x.pdf",
                     // library "Docs", folder path "Docs/2021", file "x.pdf".
-                    relativeUrl = relativeUrl.Replace(targetWeb.ServerRelativeUrl, string.Empty).Substring(1);
+                    relativeUrl = relativeUrl.Substring(targetWeb.ServerRelativeUrl.TrimEnd('/').Length).Substring(1);
 
                     int firstslashindex = relativeUrl.IndexOf("/");
                     int lastslashindex = relativeUrl.LastIndexOf("/");
@@ -307,6 +307,9 @@ namespace Jalnetor.Framework.DPService
                 string[] urlArray = urlToUpload.Split('/');
 
                 Web currentSite = clientContext.Web;
+                // Loaded with the first query, so the root web's path can be read when no sub-web
+                // matches.
+                clientContext.Load(currentSite, w => w.ServerRelativeUrl);
 
                 string relativeUrl = "/";
 
@@ -450,6 +453,7 @@ namespace Jalnetor.Framework.DPService
                     // The Location header is taken as a path and joined onto the request's scheme
                     // and host.
                     string updateDocumentUrl = req.RequestUri.AbsoluteUri.Replace(req.RequestUri.PathAndQuery, "") + res.Headers["Location"];
+                    res.Close();
                     return GetRedirectURL(updateDocumentUrl, networkCredential);
                 }
             }
@@ -473,6 +477,7 @@ namespace Jalnetor.Framework.DPService
             // Any Location header wins, whether it is absolute or relative; with none, the
             // requested address is returned.
             string location = res != null ? res.Headers["Location"] : null;
+            res?.Close();
 
             if (_Logger.IsDebugEnabled)
             {
@@ -541,14 +546,16 @@ namespace Jalnetor.Framework.DPService
                 _Logger.Info(string.Format("CheckIfDocumentMetadataUpdateRequired() -> DocumentControlLogID {0}, DestinationURL {1}", documentControlLog.DocumentControlLogID, documentControlLog.Folder));
             }
 
-            // This context is never disposed in this method.
             ListItem item = SetupSharepointAndReturnFileItem(documentControlLog.Folder, out clientContext);
 
-            // A null DocumentControlLogID field means the document was not yet tagged with its
-            // log, so metadata must be written.
-            if (item["DocumentControlLogID"] == null)
+            using (clientContext)
             {
-                return true;
+                // A null DocumentControlLogID field means the document was not yet tagged with its
+                // log, so metadata must be written.
+                if (item["DocumentControlLogID"] == null)
+                {
+                    return true;
+                }
             }
 
             return false;
@@ -681,7 +688,7 @@ namespace Jalnetor.Framework.DPService
                     Web targetWeb = GetSite(clientContext, relativeUrl);
                     var webServerRelativeUrl = currentSite + targetWeb.ServerRelativeUrl;
 
-                    relativeUrl = relativeUrl.Replace(targetWeb.ServerRelativeUrl, string.Empty).Substring(1);
+                    relativeUrl = relativeUrl.Substring(targetWeb.ServerRelativeUrl.TrimEnd('/').Length).Substring(1);
 
                     int firstslashindex = relativeUrl.IndexOf("/");
                     int lastslashindex = relativeUrl.LastIndexOf("/");

@@ -94,6 +94,7 @@ namespace Jalnetor.Framework.DPService
 
                 keywordQuery.SelectProperties.Clear();
                 keywordQuery.SelectProperties.Add(SharePointSearchProperty);
+                keywordQuery.SelectProperties.Add(ContainerSearchProperty);
 
                 SearchExecutor searchExecutor = new SearchExecutor(clientContext);
                 ClientResult<ResultTableCollection> results = searchExecutor.ExecuteQuery(keywordQuery);
@@ -154,7 +155,7 @@ namespace Jalnetor.Framework.DPService
         private string GetSharePointPathFromFolderPath(string documentUrl, NetworkCredential networkCredential)
         {
             Uri sharePointUri = new Uri(documentUrl);
-            string sharepointSite = string.Format("{0}://{1}", sharePointUri.Scheme, sharePointUri.Host);
+            string sharepointSite = sharePointUri.GetLeftPart(UriPartial.Authority);
 
             // Get Absolute URI for metadata update purpose
             int numIterations = 0;
@@ -165,8 +166,8 @@ namespace Jalnetor.Framework.DPService
             {
                 documentUrl = this.GetHttpRedirect(documentUrl, networkCredential);
 
-                // A relative Location header is made absolute against the scheme and host of the
-                // first URL.
+                // A relative Location header is made absolute against the scheme, host and port of
+                // the first URL.
                 if (!documentUrl.StartsWith("http"))
                 {
                     documentUrl = sharepointSite + documentUrl;

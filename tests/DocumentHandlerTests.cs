@@ -55,6 +55,7 @@ namespace Jalnetor.Framework.DPService.Tests
 
             Assert.Equal("out/2026/P1-9/a.pdf", DocumentHandler.BuildOutputPathAndFileName(data, info, "a.pdf", "Letter", "P1", null, 9));
             Assert.Equal("a.pdf", DocumentHandler.BuildOutputPathAndFileName(data, "<Info/>", "a.pdf", "Letter", "P1", null, 9));
+            Assert.Equal("a.pdf", DocumentHandler.BuildOutputPathAndFileName(data, null, "a.pdf", "Letter", "P1", null, 9));
         }
 
         private static ProductDocument Product(ProcessHandler handler, string info)

@@ -55,10 +55,13 @@ namespace Jalnetor.Framework.DPService.Tests
                 var context = await listener.GetContextAsync();
                 body = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
                 Assert.Equal("POST", context.Request.HttpMethod);
+                // SOAP 1.1: text/xml with a SOAPAction header and the 1.1 envelope.
+                Assert.Equal(("text/xml", "\"http://tempuri.org/JobComplete\""), (context.Request.ContentType.Split(';')[0], context.Request.Headers["SOAPAction"]));
                 context.Response.Close();
                 await send;
             }
 
+            Assert.Contains("xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"", body);
             Assert.Contains("<documentRequestID>42</documentRequestID><success>true</success><message>a&lt;b &amp; &apos;c&apos;</message>", body);
             var error = Console.Error;
             var log = new StringWriter();

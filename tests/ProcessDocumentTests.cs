@@ -60,6 +60,24 @@ namespace Jalnetor.Framework.DPService.Tests
             Assert.StartsWith("P_1_2 Smith LTR.", File.ReadAllText(stored.Folder));
         }
 
+        [Fact]
+        public void EngineInfo_IsMergedIntoTheTemplateInfo()
+        {
+            // An attribute value with spaces is matched as text.
+            var id = Log("x", "<Font name=\"Times New Roman\"/>").DocumentControlLogID;
+            DPRequestHandler.ProcessDocument(id, "P1", null);
+            Assert.Equal((short)Status.ReadyToPrint, Db.Log(id).DocumentStatus);
+
+            // A template without additional info takes the engine info as it is.
+            id = Log("x", template: t =>
+            {
+                t.XmlExternalEngineAdditionalInfo = null;
+                t.DocumentProductionEngine.XmlExternalEngineInfo = $"<EngineInfo><TemplateFolder>{_Dir}</TemplateFolder><OutputFile>{_Dir}/plain.txt</OutputFile></EngineInfo>";
+            }).DocumentControlLogID;
+            DPRequestHandler.ProcessDocument(id, "P1", null);
+            Assert.Equal($"{_Dir}/plain.txt", Db.Log(id).Folder);
+        }
+
         [Theory]
         [InlineData(1, "text/html")]
         [InlineData(2, "text/plain")]

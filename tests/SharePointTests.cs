@@ -52,6 +52,12 @@ namespace Jalnetor.Framework.DPService.Tests
             Assert.Equal(new[] { "P-1", "0x0101A1", user, user }, new[] { "PolicyRef", "ContentTypeId", "Author", "Editor" }.Select(f => Field("P-1/2021/a.txt", f)));
             // The level's content type is not one of the list's: no metadata.
             Assert.Equal(new[] { null, null, user }, new[] { "PolicyRef", "ContentTypeId", "Author" }.Select(f => Field("P-1/b.txt", f)));
+
+            // A library of the root web.
+            Directory.CreateDirectory(Path.Combine(farm, "Root"));
+            File.WriteAllText(Path.Combine(farm, "Root/.list"), "");
+            handler.UploadDocument(Encoding.UTF8.GetBytes("root"), Site + "/Root/P-1/c.txt", "ProductPolicy", null);
+            Assert.Equal("root", File.ReadAllText(Path.Combine(farm, "Root/P-1/c.txt")));
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Microsoft.SharePoint.Client.Search.Query
         /// <summary>Gets or sets whether near-duplicates are trimmed (the stand-in returns none).</summary>
         public bool TrimDuplicates { get; set; }
 
-        /// <summary>Gets the properties asked for (rows always hold Filename and IsContainer).</summary>
+        /// <summary>Gets the properties that the rows hold.</summary>
         public List<string> SelectProperties { get; } = new List<string>();
     }
 }
