@@ -694,7 +694,7 @@ namespace Jalnetor.Framework.DPService
 
                 XmlDocument xmlExtEngineAdditionalInfoDoc = null;
 
-                if (xmlExtEngineAdditionalInfo != null)
+                if (!string.IsNullOrEmpty(xmlExtEngineAdditionalInfo))
                 {
                     xmlExtEngineAdditionalInfoDoc = new XmlDocument();
                     xmlExtEngineAdditionalInfoDoc.LoadXml(xmlExtEngineAdditionalInfo);
