@@ -29,7 +29,7 @@ namespace Jalnetor.Framework.DPService
 {
     public class JALNETORSharepointHandler : IDocumentManagementHandler
     {
-        private string redirectUrl;
+        private string locationTemplate;
         private const string SHAREPOINT_CREDENTIALS = "SharepointCredentials";
         private const string USERNAME = "username";
         private const string PASSWORD = "password";
@@ -50,8 +50,8 @@ namespace Jalnetor.Framework.DPService
             {
                 throw new ObjectNotFoundException("Can not find a sharepointConfiguration section in configuration file");
             }
-            var tempRedirectUrl = sharepointConfigXml.SelectSingleNode("//locationTemplate");
-            redirectUrl = tempRedirectUrl == null ? string.Empty : tempRedirectUrl.InnerText;
+            var locationTemplateNode = sharepointConfigXml.SelectSingleNode("//locationTemplate");
+            locationTemplate = locationTemplateNode == null ? string.Empty : locationTemplateNode.InnerText;
 
             var sharepointCTXml = sharepointConfigXml.SelectSingleNode("//contentTypes");
             foreach (XmlNode node in sharepointCTXml.ChildNodes)
@@ -61,10 +61,10 @@ namespace Jalnetor.Framework.DPService
                 contentTypes.Add(node.Attributes["DocumentLevel"].Value, node.InnerText);
             }
 
-            var newVersionAlgorithmXml = sharepointConfigXml.SelectSingleNode("//isCredentialsProvided");
+            var credentialsProvidedNode = sharepointConfigXml.SelectSingleNode("//isCredentialsProvided");
             // Only the text "true" in any casing turns credentials on; any other value or a
             // missing node leaves the previous value unchanged.
-            if (newVersionAlgorithmXml != null && newVersionAlgorithmXml.InnerText.ToLower() == "true")
+            if (credentialsProvidedNode != null && credentialsProvidedNode.InnerText.ToLower() == "true")
             {
                 isCredentialsProvided = true;
             }
@@ -85,7 +85,7 @@ namespace Jalnetor.Framework.DPService
                 uploadDocumentResult.ExternalDocumentReference = UploadFile(destinationUrl, contentType, metadata, document, out relocation);
                 // The location template is filled with {0} as the web URL and {1} as the document
                 // id; an empty template yields an empty folder string.
-                uploadDocumentResult.Folder = string.Format(redirectUrl, relocation, uploadDocumentResult.ExternalDocumentReference);
+                uploadDocumentResult.Folder = string.Format(locationTemplate, relocation, uploadDocumentResult.ExternalDocumentReference);
                 return uploadDocumentResult;
             }
         }
@@ -93,13 +93,13 @@ namespace Jalnetor.Framework.DPService
         public System.IO.Stream GetDocument(string docURL)
         {
             #region Setup Sharepoint
-            string sharepointHost = "http://";
+            string scheme = "http://";
             if (docURL.StartsWith("https://"))
             {
-                sharepointHost = "https://";
+                scheme = "https://";
             }
-            int checkForHost = docURL.Substring(sharepointHost.Length).IndexOf('/');
-            string currentSite = docURL.Substring(0, sharepointHost.Length + checkForHost);
+            int hostLength = docURL.Substring(scheme.Length).IndexOf('/');
+            string currentSite = docURL.Substring(0, scheme.Length + hostLength);
             #endregion
 
             using (var clientContext = new ClientContext(currentSite))
@@ -149,13 +149,13 @@ namespace Jalnetor.Framework.DPService
             using (new PerfLogger(typeof(JALNETORSharepointHandler), "UploadFile"))
             {
                 #region Setup Sharepoint
-                string sharepointHost = "http://";
+                string scheme = "http://";
                 if (destinUrl.StartsWith("https://"))
                 {
-                    sharepointHost = "https://";
+                    scheme = "https://";
                 }
-                int checkForHost = destinUrl.Substring(sharepointHost.Length).IndexOf('/');
-                string currentSite = destinUrl.Substring(0, sharepointHost.Length + checkForHost);
+                int hostLength = destinUrl.Substring(scheme.Length).IndexOf('/');
+                string currentSite = destinUrl.Substring(0, scheme.Length + hostLength);
                 #endregion
 
                 using (ClientContext clientContext = new ClientContext(currentSite))
@@ -583,13 +583,13 @@ namespace Jalnetor.Framework.DPService
             }
             destinUrl = GetRedirectURL(destinUrl, networkCredential);
 
-            string sharepointHost = "http://";
+            string scheme = "http://";
             if (destinUrl.StartsWith("https://"))
             {
-                sharepointHost = "https://";
+                scheme = "https://";
             }
-            int checkForHost = destinUrl.Substring(sharepointHost.Length).IndexOf('/');
-            string currentSite = destinUrl.Substring(0, sharepointHost.Length + checkForHost);
+            int hostLength = destinUrl.Substring(scheme.Length).IndexOf('/');
+            string currentSite = destinUrl.Substring(0, scheme.Length + hostLength);
 
             clientContext = new ClientContext(currentSite);
             #endregion
@@ -634,16 +634,16 @@ namespace Jalnetor.Framework.DPService
             try
             {
                 #region Setup Sharepoint
-                string sharepointHost = "http://";
+                string scheme = "http://";
                 if (sourcePath.StartsWith("https://"))
                 {
-                    sharepointHost = "https://";
+                    scheme = "https://";
                 }
                 // IndexOf returns -1 when no slash follows the host, so a bare host URL gives a
                 // site string one character short of the host part; the same rule applies to every
                 // host split in this class.
-                int checkForHost = sourcePath.Substring(sharepointHost.Length).IndexOf('/');
-                string currentSite = sourcePath.Substring(0, sharepointHost.Length + checkForHost);
+                int hostLength = sourcePath.Substring(scheme.Length).IndexOf('/');
+                string currentSite = sourcePath.Substring(0, scheme.Length + hostLength);
 
                 string pathForFolder = sourcePath.Substring(currentSite.Length);
                 string source = pathForFolder.Substring(0, pathForFolder.LastIndexOf('/'));
