@@ -257,7 +257,7 @@ namespace Jalnetor.Framework.DPService
 
                         // Content type and metadata are sent in one update, so both are applied
                         // together or the query fails as a whole.
-                        item["ContentTypeId"] = contentTypeData != null ? contentTypeData.Id : null;
+                        item["ContentTypeId"] = contentTypeData.Id;
                         item.Update();
                         clientContext.ExecuteQuery();
                     }
@@ -653,7 +653,7 @@ namespace Jalnetor.Framework.DPService
 
                 // The context opens on the first path segment of the source below the host, so
                 // source and destination must share the same host.
-                using (ClientContext clientContext = new ClientContext(currentSite + "/" + pathForFolder.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).First<string>()))
+                using (ClientContext clientContext = new ClientContext(currentSite + "/" + pathForFolder.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries).First()))
                 {
                     string userName = null;
                     string domain = null;
