@@ -1,6 +1,6 @@
 using System;
 using Jalnetor.Framework.Common;
-using Configuration = Jalnetor.Framework.Configuration.ConfigurationFactory;
+using Jalnetor.Framework.Configuration;
 
 namespace Jalnetor.Framework.DPService
 {
@@ -47,7 +47,7 @@ namespace Jalnetor.Framework.DPService
         {
             // The setting is read on every call, so a change to the configuration is picked up
             // without a restart.
-            string documentLibrary = Configuration.ConfigurationFactory.ConfigurationManager.AppSettings["SharePointURI"];
+            string documentLibrary = ConfigurationFactory.ConfigurationManager.AppSettings["SharePointURI"];
 
             if (string.IsNullOrEmpty(documentLibrary))
             {
