@@ -44,7 +44,7 @@ namespace Jalnetor.Framework.DPService
         public static void ProcessDocument(long documentControlLogId, string reference, string detailReference)
         {
             string xmlValue = null;
-            Jalnetor.Metadata.BusinessComponent.Document document = null;
+            Document document = null;
             IMetadataDocument metadataDocument = null;
             DocumentControlLog docControlLog = null;
             if (_Logger.IsDebugEnabled)
@@ -87,7 +87,7 @@ namespace Jalnetor.Framework.DPService
                 }
                 #endregion
 
-                var metaDocID = (long)metadataDocument.MetadataDocumentID;
+                var metaDocID = metadataDocument.MetadataDocumentID;
                 var reportLevel = (StaticValues.DocumentLevel)metadataDocument.DocumentLevel;
                 DocumentGenerationInfo documentInfo = GetDocumentInfo(metaDocID, reportLevel);
 
@@ -181,7 +181,7 @@ namespace Jalnetor.Framework.DPService
 
                     string statusMessages = null;
 
-                    Jalnetor.Framework.Common.DocumentProduction.UploadDocumentResult uploadResult = new Jalnetor.Framework.Common.DocumentProduction.UploadDocumentResult();
+                    UploadDocumentResult uploadResult = new UploadDocumentResult();
                     Stream report = null;
                     long? fileSize = null;
 
@@ -473,8 +473,8 @@ namespace Jalnetor.Framework.DPService
 
                 // A new error header is created for every call. The log must belong to a batch,
                 // otherwise the lookup throws and the error surfaces as a FaultException.
-                long errLogHeaderId = Jalnetor.Framework.Common.BatchControl.AddErrorLogHeader(GetBatchControlIdFromDocId(documentControlLogID));
-                Jalnetor.Framework.Common.BatchControl.AddErrorLogDetail(errLogHeaderId, messageLevel, errorMessage,
+                long errLogHeaderId = BatchControl.AddErrorLogHeader(GetBatchControlIdFromDocId(documentControlLogID));
+                BatchControl.AddErrorLogDetail(errLogHeaderId, messageLevel, errorMessage,
                                                  messageAlias);
 
                 // Recording any error always sets the log to CompletedWithErrors and links it to
@@ -522,7 +522,7 @@ namespace Jalnetor.Framework.DPService
             }
         }
 
-        private static MemoryStream GenerateEmail(Jalnetor.Metadata.BusinessComponent.Document document, Stream documentStream, short emailFormatType)
+        private static MemoryStream GenerateEmail(Document document, Stream documentStream, short emailFormatType)
         {
             if (_Logger.IsDebugEnabled)
                 _Logger.Debug("GenerateEmail()");
@@ -703,13 +703,9 @@ namespace Jalnetor.Framework.DPService
 
                 if (xmlExtEngineInfoDoc != null)
                 {
-
-                    if (xmlExtEngineInfoDoc != null || engineAdditionalInfo != null)
-                    {
-                        // A template without additional info takes the engine info as it is.
-                        xmlExtEngineAddInfo = xmlExtEngineAdditionalInfoDoc == null ? xmlExtEngineInfoDoc.DocumentElement.OuterXml
-                            : MergeXml(xmlExtEngineAdditionalInfoDoc, xmlExtEngineInfoDoc.DocumentElement, engineAdditionalInfo);
-                    }
+                    // A template without additional info takes the engine info as it is.
+                    xmlExtEngineAddInfo = xmlExtEngineAdditionalInfoDoc == null ? xmlExtEngineInfoDoc.DocumentElement.OuterXml
+                        : MergeXml(xmlExtEngineAdditionalInfoDoc, xmlExtEngineInfoDoc.DocumentElement, engineAdditionalInfo);
                 }
 
             }
@@ -749,10 +745,6 @@ namespace Jalnetor.Framework.DPService
             {
                 _Logger.Debug(e.Message);
             }
-            finally
-            {
-                xmlDoc = null;
-            }
             return nodeValue;
         }
 
@@ -765,8 +757,6 @@ namespace Jalnetor.Framework.DPService
         {
             try
             {
-                XmlNode rootNode = root;
-
                 foreach (XmlNode node in root.ChildNodes)
                 {
                     // For child nodes with attributes, if the node doesn't exist - It will be added.
@@ -783,7 +773,7 @@ namespace Jalnetor.Framework.DPService
                             if (nodes.Count == 0)
                             {
                                 var newNode = xmlEngineinfoDoc.ImportNode(node, true);
-                                XmlNode parentNode = xmlEngineinfoDoc.SelectSingleNode(".//" + rootNode.Name);
+                                XmlNode parentNode = xmlEngineinfoDoc.SelectSingleNode(".//" + root.Name);
                                 parentNode.AppendChild(newNode);
                             }
                             else if (node.InnerText == "[EngineAdditionalInfo]")
@@ -804,7 +794,7 @@ namespace Jalnetor.Framework.DPService
                             if (node.Name != "#text" && xmlEngineinfoDoc.SelectNodes(".//" + node.Name).Count == 0)
                             {
                                 var newNode = xmlEngineinfoDoc.ImportNode(node, true);
-                                XmlNode parentNode = xmlEngineinfoDoc.SelectSingleNode(".//" + rootNode.Name);
+                                XmlNode parentNode = xmlEngineinfoDoc.SelectSingleNode(".//" + root.Name);
                                 parentNode.AppendChild(newNode);
                             }
                         }
