@@ -193,7 +193,7 @@ namespace Jalnetor.Framework.DPService
                     // no control logs makes First throw.
                     targetDocument = attachment.AttachmentDocument.DocumentControlLog
                                                .OrderByDescending(x => x.CreatedTime)
-                                               .First<DocumentControlLog>();
+                                               .First();
                 }
 
                 var fileFullPath = string.Empty;
@@ -234,19 +234,19 @@ namespace Jalnetor.Framework.DPService
             // Copies the message text into newstream, writing one Bcc header, built from all
             // type-3 recipients joined by commas, directly before the first From line.
             oldstream.Position = 0;
-            string mbcc = string.Empty;
+            string bcc = string.Empty;
 
             foreach (DocumentRecipient tempRecipient in recipients)
             {
                 if (Convert.ToInt32(tempRecipient.RecipientType) == 3)
                 {
-                    if (mbcc == "")
+                    if (bcc == "")
                     {
-                        mbcc = tempRecipient.Email;
+                        bcc = tempRecipient.Email;
                     }
                     else
                     {
-                        mbcc = mbcc + "," + tempRecipient.Email;
+                        bcc = bcc + "," + tempRecipient.Email;
                     }
                 }
             }
@@ -270,7 +270,7 @@ namespace Jalnetor.Framework.DPService
                 {
                     // The header is written only when a From line or colon-less line is reached;
                     // lines copied before it go through the writer, which is flushed only here.
-                    writer.WriteLine("Bcc: " + mbcc.ToString());
+                    writer.WriteLine("Bcc: " + bcc);
                     writer.WriteLine(hline);
                     writer.Write(reader.ReadToEnd());
                     writer.Flush();
@@ -287,14 +287,14 @@ namespace Jalnetor.Framework.DPService
         /// <returns></returns>
         private static string[] SplitHeaderLine(string headerLine)
         {
-            int count;
-            if ((count = headerLine.IndexOf(':')) == -1)
+            int colonIndex;
+            if ((colonIndex = headerLine.IndexOf(':')) == -1)
             {
                 return null;
             }
             // Splits at the first colon only, so values containing colons stay whole; both parts
             // are trimmed.
-            return new string[] { headerLine.Substring(0, count).Trim(), headerLine.Substring(count + 1).Trim() };
+            return new string[] { headerLine.Substring(0, colonIndex).Trim(), headerLine.Substring(colonIndex + 1).Trim() };
         }
     }
 }
