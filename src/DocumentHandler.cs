@@ -73,7 +73,7 @@ namespace Jalnetor.Framework.DPService
 
                 if (!string.IsNullOrEmpty(dataElementString))
                 {
-                    dataElement = new System.Xml.XmlDocument();
+                    dataElement = new XmlDocument();
                     dataElement.LoadXml(dataElementString);
                 }
 
@@ -85,7 +85,7 @@ namespace Jalnetor.Framework.DPService
 
                 var metadata = ObjectFactory.Resolve<IDMSMetadataService>().GetMetadata(doc, doc.LatestDocumentControlLog, metadataDocument, reference, detailReference);
                 // The document level is sent as its enum name, not its number.
-                Common.DocumentProduction.UploadDocumentResult result = documentMgmService.UploadDocument(document, outputFileName, (((DocumentLevel)(metadataDocument.DocumentLevel.Value))).ToString(), metadata);
+                Common.DocumentProduction.UploadDocumentResult result = documentMgmService.UploadDocument(document, outputFileName, ((DocumentLevel)metadataDocument.DocumentLevel.Value).ToString(), metadata);
 
                 doc.LatestDocumentControlLog.Folder = result.Folder;
 
@@ -151,7 +151,7 @@ namespace Jalnetor.Framework.DPService
         /// Builds the output name from the OutputPathAndFileName node of the template's override
         /// settings, falling back to documentName when that node is absent.
         /// </summary>
-        public static string BuildOutputPathAndFileName(System.Xml.XmlDocument document, string overrideParameters, string documentName, string externalTemplateName, string reference, string detailReference, long documentControlLogID)
+        public static string BuildOutputPathAndFileName(XmlDocument document, string overrideParameters, string documentName, string externalTemplateName, string reference, string detailReference, long documentControlLogID)
         {
             using (new PerfLogger(typeof(DocumentHandler), "BuildOutputPathAndFileName"))
             {
@@ -160,7 +160,7 @@ namespace Jalnetor.Framework.DPService
                     _Logger.Debug("BuildOutputPathAndFileName()");
                 }
 
-                System.Xml.XmlDocument overrideParameters_doc = new System.Xml.XmlDocument();
+                XmlDocument overrideParameters_doc = new XmlDocument();
 
                 // Without override settings the document name is kept; other text must be
                 // well-formed XML, or it throws here.
@@ -174,7 +174,7 @@ namespace Jalnetor.Framework.DPService
                 var namespaceManager = DocumentProductionHelper.CreateNamespaceManager(document);
 
                 // The // path finds the node at any depth under an OverrideParameters element.
-                System.Xml.XmlNode outputpathandFileNode = overrideParameters_doc.SelectSingleNode("//OverrideParameters/OutputPathAndFileName");
+                XmlNode outputpathandFileNode = overrideParameters_doc.SelectSingleNode("//OverrideParameters/OutputPathAndFileName");
 
                 if (outputpathandFileNode == null)
                 {

@@ -23,12 +23,10 @@ namespace Jalnetor.Framework.DPService
 
         public UploadDocumentResult UploadDocument(byte[] document, string documentName, string contentType, Dictionary<string, object> metadata)
         {
-            // The braces below form a plain block, not an object initializer. The assignments
-            // still apply to result.
-            UploadDocumentResult result = new UploadDocumentResult();   
+            UploadDocumentResult result = new UploadDocumentResult()
             {
-                result.IsDocumentUploadDelayed = false;
-                result.Folder = null;
+                IsDocumentUploadDelayed = false,
+                Folder = null
             };
 
 
