@@ -4,6 +4,8 @@ namespace Jalnetor.Framework.DPService
 	using Jalnetor.Framework.Logging;
 	using Jalnetor.Metadata.Data;
 	using Jalnetor.Framework.Common;
+	using Jalnetor.Framework.Metadata;
+	using Jalnetor.Metadata.BusinessComponent;
 
 	/// <summary>
 	/// Jalnetor DMS Metadata service class.
@@ -23,7 +25,7 @@ namespace Jalnetor.Framework.DPService
 		/// <returns>Metadata collection</returns>
 		public Dictionary<string, object> GetMetadata(IDocumentData document,
 																				IDocumentControlLogData documentControlLog,
-																				Jalnetor.Framework.Metadata.IMetadataDocument metadataDocument,
+																				IMetadataDocument metadataDocument,
 																				string reference,
 																				string detailReference)
 		{
@@ -53,9 +55,9 @@ namespace Jalnetor.Framework.DPService
 					// The product code is read from the document's parent, which must be a
 					// ProductVersion, and the document itself must be a ProductDocument. Otherwise
 					// the casts throw InvalidCastException.
-					using (Jalnetor.Metadata.BusinessComponent.MetadataEntities me = Jalnetor.Metadata.BusinessComponent.MetadataEntitiesFactory.GetMetadataEntities())
+					using (MetadataEntities me = MetadataEntitiesFactory.GetMetadataEntities())
 					{
-						productCode = ((Jalnetor.Metadata.BusinessComponent.ProductVersion)((Jalnetor.Metadata.BusinessComponent.ProductDocument)metadataDocument).Parent).ProductCode;
+						productCode = ((ProductVersion)((ProductDocument)metadataDocument).Parent).ProductCode;
 					}
 
 					// Policy and Risk levels both store the reference under the ClaimReference
