@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security;
-using System.Security.Claims;
 using System.ServiceModel;
 using System.Xml;
 using Jalnetor.Framework.Common;
@@ -132,7 +131,7 @@ namespace Jalnetor.Framework.DPService
                 Dictionary<string, object> prodAddParameters = new Dictionary<string, object>(StringComparer.InvariantCultureIgnoreCase);
                 prodAddParameters["documentcontrollogid"] = documentControlLogId;
                 prodAddParameters["documentrequestid"] = documentControlLogId;
-                prodAddParameters["userid"] = ((ClaimsIdentity)JalnetorIdentity.GetCurrentIdentity()).Name;
+                prodAddParameters["userid"] = JalnetorIdentity.GetCurrentIdentity().Name;
                 prodAddParameters["claimreference"] = reference;
                 prodAddParameters["headerreference"] = reference;
                 prodAddParameters["allocationgroupreference"] = reference;
