@@ -1,4 +1,5 @@
 using Jalnetor.Framework.Common;
+using Jalnetor.Framework.Common.DocumentProduction;
 using Jalnetor.Framework.Entity;
 using Jalnetor.Framework.Extensions;
 using Jalnetor.Framework.Logging;
@@ -85,7 +86,7 @@ namespace Jalnetor.Framework.DPService
 
                 var metadata = ObjectFactory.Resolve<IDMSMetadataService>().GetMetadata(doc, doc.LatestDocumentControlLog, metadataDocument, reference, detailReference);
                 // The document level is sent as its enum name, not its number.
-                Common.DocumentProduction.UploadDocumentResult result = documentMgmService.UploadDocument(document, outputFileName, ((DocumentLevel)metadataDocument.DocumentLevel.Value).ToString(), metadata);
+                UploadDocumentResult result = documentMgmService.UploadDocument(document, outputFileName, ((DocumentLevel)metadataDocument.DocumentLevel.Value).ToString(), metadata);
 
                 doc.LatestDocumentControlLog.Folder = result.Folder;
 
